@@ -1,0 +1,155 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Web;
+using System.Web.SessionState;
+using System.IO;
+using System.Data;
+using altaTec.Json;
+using altaTec.Data;
+using altaTec.Security;
+
+namespace altaTec.Web.HtmlControls.Handler
+{
+    public class eGridViewHandler : IHttpHandler, IReadOnlySessionState,IRequiresSessionState
+    {
+        #region IHttpHandler 成员
+        public bool IsReusable
+        {
+            get { return false; }
+        }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            try
+            {
+                System.IO.Stream requestStream = context.Request.InputStream;
+                System.IO.BinaryReader requestReader = new System.IO.BinaryReader(requestStream, System.Text.Encoding.UTF8);
+                byte[] bytes = requestReader.ReadBytes((int)requestStream.Length);
+                string json = System.Text.Encoding.UTF8.GetString(bytes);
+
+                eDESCryptography crypto = new eDESCryptography();
+                string result = crypto.Decrypt(json);
+                eGridView gridView = (eGridView)Serialization.Deserialize(result, typeof(eGridView));
+                if (!string.IsNullOrEmpty(context.Request["pageindex"]))
+                {
+                    gridView.PageIndex = Convert.ToInt16(context.Request["pageindex"]);
+                }
+                string filter = context.Request["f"];//过滤
+                string sort = context.Request["s"];//排序
+                if (string.IsNullOrEmpty(filter))
+                {
+                    filter = string.Empty;
+                }
+                if (string.IsNullOrEmpty(sort))
+                {
+                    sort = string.Empty;
+                }
+
+                DataTable dt = new DataTable();
+                if (string.IsNullOrEmpty(gridView.DataSourceId))
+                {
+                    if (string.IsNullOrEmpty(gridView.DbConfigString))
+                    {
+                        throw new Exception("连库字符串未赋值！");
+                    }
+
+                    eDbManager manager = new eDbManager(gridView.DbConfigString);
+                    eDbOperator dbOperator = manager.CreateDbOperator();
+                    eDataAdapter adapter = manager.CreateDataAdapter();
+                    DataTable returnTable = new DataTable();
+
+                    string sql = "";
+                    if (!(filter.Length <= 0 && sort.Length <= 0))
+                    {
+                        //多条sql语句使用分号(;），产生的过滤计会出错，
+                        sql = @"select * from ({0}) t  {1} {2}";
+                        sql = string.Format(sql,
+                            gridView.SelectCommandText,
+                            filter.Length > 0 ? "where " + filter : string.Empty,
+                            sort.Length > 0 ? "order by " + sort : string.Empty);
+                    }
+                    else
+                    {
+                        sql = gridView.SelectCommandText;
+                    }
+
+                    adapter.SelectCommandText = sql;
+
+                    if (gridView.AllowPaging)
+                    {
+                        adapter.Fill(returnTable, gridView.PageIndex, gridView.PageSize);//dt检索中分页
+                        gridView.RecordCount = adapter.GetRecordCount();
+                    }
+                    else
+                    {
+                        adapter.Fill(returnTable);
+                    }
+
+                    dt = returnTable;
+                }
+                else
+                {
+                    if (context.Session[gridView.DataSourceId] == null)
+                    {
+                        throw new Exception("err:session丢失，或数据源ID设置错误！");
+                    }
+
+                    if (gridView.AllowPaging)
+                    {
+                        DataTable tab1 = (DataTable)context.Session[gridView.DataSourceId];
+                        tab1 = Select(tab1, filter, sort);
+                        dt = new DataTable();
+                        dt = tab1.Clone();
+                        int i = 0;
+                        for (int j = gridView.StartIndex; j < tab1.Rows.Count; j++)
+                        {
+                            if (i >= gridView.PageSize)
+                            {
+                                break;
+                            }
+                            dt.ImportRow(tab1.Rows[j]);
+                            i++;
+                        }
+                        gridView.RecordCount = tab1.Rows.Count;
+                    }
+                    else
+                    {
+                        dt = (DataTable)context.Session[gridView.DataSourceId];
+                        dt = Select(dt, filter, sort);
+                    }
+                }
+                gridView.DataSource = dt;
+                context.Response.ContentType = "text/plain";
+                context.Response.Write(gridView.Render());
+            }
+            catch (Exception e)
+            {
+                context.Response.ContentType = "text/plain";
+                context.Response.Write(e.Message);
+            }
+        }
+        #endregion
+        #region 私有方法
+        private DataTable Select(DataTable tab1, string filter, string sort)
+        {
+            if (!(filter.Length <= 0 && sort.Length <= 0))
+            {
+                DataTable result = tab1.Clone();
+                DataRow[] rows1 = tab1.Select(filter, sort);
+                foreach (DataRow row in rows1)
+                {
+                    result.ImportRow(row);
+                }
+                result.AcceptChanges();
+                return result;
+            }
+            else
+            {
+                return tab1;
+            }
+        }
+        #endregion
+    }
+
+}
