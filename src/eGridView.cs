@@ -230,7 +230,7 @@ namespace altaTec.Web.HtmlControls
             builder.AppendLine("<script type=\"text/javascript\">");
             builder.AppendLine("//<![CDATA[");
             builder.AppendFormat("var {0} = new eGridView('{0}');", this._id).AppendLine();
-            builder.AppendFormat("{0}.renderTo='{1}';", "grid1", this._id).AppendLine();
+            builder.AppendFormat("{0}.renderTo='{1}';", this._id, this._id).AppendLine();
             builder.AppendLine("//]]>");
             builder.AppendLine("</script>");
             builder.Append(Render());
