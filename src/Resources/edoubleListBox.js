@@ -1,0 +1,1 @@
+// edoubleListBox.js: no control of this library uses it yet

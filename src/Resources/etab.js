@@ -1,0 +1,1 @@
+// etab.js: no control of this library uses it yet

@@ -1,0 +1,1 @@
+// etoolbar.js: no control of this library uses it yet
