@@ -33,13 +33,13 @@ namespace altaTec.Web.HtmlControls.Tests
             Assert.DoesNotContain(">A<", html);
         }
 
-        private static string SaveForm(string cstr, string id, string name, string age)
+        private static string SaveForm(string cstr, string id, string name, string age, Type ageType = null)
         {
             eFormStorer storer = new eFormStorer("person", "id");
             storer.DbConfigString = cstr;
             storer.AddColumn("id", typeof(int), "txtId", "ID");
             storer.AddColumn("name", typeof(string), "txtName", "Name", false);
-            storer.AddColumn("age", typeof(int), "txtAge", "Age");
+            storer.AddColumn("age", ageType ?? typeof(int), "txtAge", "Age");
             string body = string.Format("{0}={1}&txtId={2}&txtName={3}&txtAge={4}", eFormStorer.c_schema_name, HttpUtility.UrlEncode(storer.ToString()), id, name, age);
             return Host.Post("/-eFormStorerHandler.ashx", "", body, "application/x-www-form-urlencoded");
         }
@@ -62,6 +62,8 @@ namespace altaTec.Web.HtmlControls.Tests
             string cstr = Host.NewDatabase();
             Assert.Contains("不允许为空：未填写完整，请检查：Name", SaveForm(cstr, "", "", "40"));
             Assert.Contains("Age 数值类型错误！", SaveForm(cstr, "", "Ann", "forty"));
+            // the conversion error echoes the value: its quote stays inside the script string
+            Assert.Contains("40\\\"", SaveForm(cstr, "", "Ann", "40\"", typeof(long)));
             Assert.Equal(1L, new eDbManager(cstr).CreateDbOperator().ExecuteScalar("select count(*) from person"));
         }
 

@@ -80,7 +80,7 @@ namespace altaTec.Web.HtmlControls.Handler
                             cloum.DataType == typeof(System.Decimal) ||
                             cloum.DataType == typeof(System.Double))
                         {
-                            Regex regex = new Regex(@"^[-]?\d+[.]?\d*$");
+                            Regex regex = new Regex(cloum.DataType == typeof(System.Int32) ? @"^[-]?\d+$" : @"^[-]?\d+[.]?\d*$");
                             if (regex.IsMatch(result))
                             {
                             }
@@ -136,7 +136,7 @@ namespace altaTec.Web.HtmlControls.Handler
             {
                 context.Response.ContentType = "text/html";
                 context.Response.Write("<script type='text/javascript'>");
-                context.Response.Write("alert(\"" + e.Message.Replace("\r\n", "") + "\")");
+                context.Response.Write("alert(\"" + HttpUtility.JavaScriptStringEncode(e.Message) + "\")");
                 context.Response.Write("</script>");
             }
         }
