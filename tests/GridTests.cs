@@ -41,6 +41,10 @@ namespace altaTec.Web.HtmlControls.Tests
             Assert.DoesNotContain(">row2<", html);
             Assert.Contains("grid2.page(2)", html);
             Assert.DoesNotContain("grid2.page(3)", html);
+
+            // the filter is an expression over the grid's rows, not SQL run on the database
+            query = "pageindex=1&f=" + HttpUtility.UrlEncode("id in (select id from grid where amount > 30)");
+            Assert.DoesNotContain(">row25<", Host.Post("/-eGridViewHandler.ashx", query, NewGrid(Host.NewDatabase()).ToString()));
         }
 
         [Fact]

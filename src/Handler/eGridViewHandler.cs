@@ -59,24 +59,13 @@ namespace altaTec.Web.HtmlControls.Handler
                     eDataAdapter adapter = manager.CreateDataAdapter();
                     DataTable returnTable = new DataTable();
 
-                    string sql = "";
-                    if (!(filter.Length <= 0 && sort.Length <= 0))
-                    {
-                        //多条sql语句使用分号(;），产生的过滤计会出错，
-                        sql = @"select * from ({0}) t  {1} {2}";
-                        sql = string.Format(sql,
-                            gridView.SelectCommandText,
-                            filter.Length > 0 ? "where " + filter : string.Empty,
-                            sort.Length > 0 ? "order by " + sort : string.Empty);
-                    }
-                    else
-                    {
-                        sql = gridView.SelectCommandText;
-                    }
+                    string sql = gridView.SelectCommandText;
+                    //过滤、排序不拼入sql：取出数据后按DataTable表达式进行，同session数据源
+                    bool filterInMemory = !(filter.Length <= 0 && sort.Length <= 0);
 
                     adapter.SelectCommandText = sql;
 
-                    if (gridView.AllowPaging)
+                    if (gridView.AllowPaging && !filterInMemory)
                     {
                         adapter.Fill(returnTable, gridView.PageIndex, gridView.PageSize);//dt检索中分页
                         gridView.RecordCount = adapter.GetRecordCount();
@@ -84,6 +73,17 @@ namespace altaTec.Web.HtmlControls.Handler
                     else
                     {
                         adapter.Fill(returnTable);
+                        returnTable = Select(returnTable, filter, sort);
+                        if (gridView.AllowPaging)
+                        {
+                            gridView.RecordCount = returnTable.Rows.Count;
+                            DataTable page = returnTable.Clone();
+                            for (int j = gridView.StartIndex; j < returnTable.Rows.Count && j < gridView.StartIndex + gridView.PageSize; j++)
+                            {
+                                page.ImportRow(returnTable.Rows[j]);
+                            }
+                            returnTable = page;
+                        }
                     }
 
                     dt = returnTable;
