@@ -106,12 +106,12 @@ namespace altaTec.Web.HtmlControls
             StringBuilder argbuilder = new StringBuilder();
             foreach (object arg in args)
             {
-                if (arg.GetType() == typeof(string))
+                if (arg is string)
                 {
-                    argbuilder.Append("'").Append(arg).Append("',");
+                    argbuilder.Append("'").Append(HttpUtility.JavaScriptStringEncode((string)arg)).Append("',");
                     continue;
                 }
-                argbuilder.Append(arg).Append(",");
+                argbuilder.Append(arg ?? "null").Append(",");
             }
             _eventHandler = string.Format("{0}({1})", functionName, argbuilder.ToString().TrimEnd(','));
         }

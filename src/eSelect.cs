@@ -41,7 +41,7 @@ namespace altaTec.Web.HtmlControls
                 StringBuilder o = new StringBuilder();
                 foreach (ListItem l in _items)
                 {
-                    o.AppendFormat("{{'text':'{0}','value':'{1}'}},",l.Text,l.Value);
+                    o.AppendFormat("{{'text':'{0}','value':'{1}'}},",HttpUtility.JavaScriptStringEncode(l.Text),HttpUtility.JavaScriptStringEncode(l.Value));
                 }
                 return o.ToString().TrimEnd(',');
             }
@@ -83,7 +83,7 @@ namespace altaTec.Web.HtmlControls
                 .AppendLine("//<![CDATA[")
                 .AppendFormat("var {0}=new eSelect('{0}');", _id).AppendLine()
                 .AppendFormat("{0}.options = [{1}];", _id, Options).AppendLine()
-                .AppendFormat("{0}.value =\"{1}\";", _id, Value)
+                .AppendFormat("{0}.value =\"{1}\";", _id, HttpUtility.JavaScriptStringEncode(Value))
                 .AppendFormat("{0}.load();", _id)
                 .AppendLine("//]]>")
                 .AppendLine("</script>");

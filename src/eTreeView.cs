@@ -300,7 +300,7 @@ namespace altaTec.Web.HtmlControls
             StringBuilder strHTML = new StringBuilder();
             string nodeClientId;
             string nodeImgUrl = "";
-            nodeClientId = _id + "_" + node.ID;
+            nodeClientId = HttpUtility.HtmlEncode(_id + "_" + node.ID);
             #region ============构造节点图片============
             nodeImgUrl = _imageList.ContainsKey(node.ImageKey) ? _imageList[node.ImageKey] : NodeImageUrl;
             #endregion
@@ -318,9 +318,9 @@ namespace altaTec.Web.HtmlControls
                 //非叶子节点，可展开折叠
                 strHTML.AppendFormat(
                     "<td style='width:{3};'><span id='{0}_img_' nodeId='{0}' nodekey='{5}' isExpand='-1' onclick=\"{4}.expandCollapseTreeViewNode(this)\" style='cursor:pointer;'><img src='{1}'/></span></td>",
-                    nodeClientId, CollapseImageUrl, ExpandImageUrl, NodeIndent, this._id, node.ID);
+                    nodeClientId, CollapseImageUrl, ExpandImageUrl, NodeIndent, this._id, HttpUtility.HtmlEncode(node.ID));
             }
-            strHTML.AppendFormat("<td style='white-space:nowrap;'><img id='{0}_img' src='{1}'/>&nbsp;<span id='{0}' nodekey='{4}' parnodekey='{6}' evt=\"{5}\" onclick=\"{3}.clickTreeViewNode(this)\" style='cursor:pointer;white-space:nowrap;' tag=\"{7}\" db=\"{8}\">{2}</span></td>", nodeClientId, nodeImgUrl, node.Text, this._id, node.ID, node.ClientEventHandler,node.ParentId,node.Tag,node.LinealDbIndex);
+            strHTML.AppendFormat("<td style='white-space:nowrap;'><img id='{0}_img' src='{1}'/>&nbsp;<span id='{0}' nodekey='{4}' parnodekey='{6}' evt=\"{5}\" onclick=\"{3}.clickTreeViewNode(this)\" style='cursor:pointer;white-space:nowrap;' tag=\"{7}\" db=\"{8}\">{2}</span></td>", nodeClientId, nodeImgUrl, HttpUtility.HtmlEncode(node.Text), this._id, HttpUtility.HtmlEncode(node.ID), HttpUtility.HtmlEncode(node.ClientEventHandler),HttpUtility.HtmlEncode(node.ParentId),HttpUtility.HtmlEncode(node.Tag),node.LinealDbIndex);
             strHTML.Append("</tr>");
             strHTML.AppendFormat("<tr><td style='width:{1};'></td><td><div id='{0}_subdiv' style='display:none;'></div></td></tr>", nodeClientId, this.NodeIndent);
 

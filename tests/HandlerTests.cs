@@ -15,6 +15,9 @@ namespace altaTec.Web.HtmlControls.Tests
         {
             eTreeView tree = new eTreeView("tree1");
             tree.AddNode("root", "n1", "Fixed", 0);
+            eTreeNode named = new eTreeNode("root", "n2", "R&D <West>");
+            named.AddEventListener("openDept", "Tom's", 2);
+            tree.AddNode(named);
             tree.DbConfigString = Host.NewDatabase();
             tree.DataSource.SelectCommandText = "select * from tree";
             tree.DataSource.IdField = "id";
@@ -27,6 +30,8 @@ namespace altaTec.Web.HtmlControls.Tests
             Assert.True(html.IndexOf(">Fixed<") < html.IndexOf(">B<") && html.IndexOf(">B<") < html.IndexOf(">A<"));
             Assert.Contains("id='tree1_1_img_'", html);
             Assert.DoesNotContain("id='tree1_2_img_'", html);
+            Assert.Contains(">R&amp;D &lt;West&gt;<", html);
+            Assert.Contains("evt=\"" + HttpUtility.HtmlEncode("openDept('Tom\\u0027s',2)") + "\"", html);
 
             html = Host.Post("/-eTreeViewHandler.ashx", "cId=tree1&nodeKey=1", tree.ToString());
             Assert.Contains(">A1<", html);

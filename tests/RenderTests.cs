@@ -55,6 +55,8 @@ namespace altaTec.Web.HtmlControls.Tests
             html = select.Render();
             Assert.Contains("sel1.options = [{'text':'One','value':'1'},{'text':'Two','value':'2'}];", html);
             Assert.Contains("sel1.value =\"2\";", html);
+            select.Items.Add(new ListItem("Tom's", "3"));
+            Assert.Contains("{'text':'Tom\\u0027s','value':'3'}", select.Render());
 
             eDatePicker picker = new eDatePicker("txtDate");
             picker.DateFormat = "yyyy-MM-dd";
