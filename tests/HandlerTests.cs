@@ -92,20 +92,24 @@ namespace altaTec.Web.HtmlControls.Tests
             binary.DbConfigString = cstr;
             binary.SaveTo("doc", "data", "id = 1");
 
-            Assert.Contains("window.parent.up1.load();", Upload(text, "notes.txt", "hello"));
+            Assert.Contains("window.parent.up1.load();", Upload(text, "R&D notes.txt", "hello"));
             Assert.Contains("window.parent.up2.load();", Upload(binary, "raw.bin", "bytes"));
             eDbOperator db = new eDbManager(cstr).CreateDbOperator();
             DataTable files = new DataTable();
             files.ReadXml(new StringReader((string)db.ExecuteScalar("select xml from doc")));
-            Assert.Equal("notes.txt", files.Rows[0]["name"]);
+            Assert.Equal("R&D notes.txt", files.Rows[0]["name"]);
             Assert.Equal("hello", Encoding.UTF8.GetString((byte[])files.Rows[0]["content"]));
             Assert.Equal("bytes", Encoding.UTF8.GetString((byte[])db.ExecuteScalar("select data from doc")));
 
             string textObject = new altaTec.Security.eDESCryptography().Encrypt(altaTec.Json.Serialization.Serialize(text));
-            Assert.Equal("notes.txt", Host.Post("/-eFileUploadHandler2.ashx", "_action=load", textObject));
+            Assert.Equal("R&amp;D notes.txt", Host.Post("/-eFileUploadHandler2.ashx", "_action=load", textObject));
             Assert.Equal("ok", Host.Post("/-eFileUploadHandler2.ashx", "_action=clear", textObject));
             Assert.Equal("", Host.Post("/-eFileUploadHandler2.ashx", "_action=load", textObject));
             Assert.Equal(DBNull.Value, db.ExecuteScalar("select xml from doc"));
+
+            text.SaveTo("doc", "xml", "id = 2");
+            Assert.Contains("没有找到保存附件的记录", Upload(text, "notes.txt", "hello"));
+            Assert.Equal("", Host.Post("/-eFileUploadHandler2.ashx", "_action=load", new altaTec.Security.eDESCryptography().Encrypt(altaTec.Json.Serialization.Serialize(text))));
         }
 
         [Fact]

@@ -49,6 +49,10 @@ namespace altaTec.Web.HtmlControls.Handler
 
                         DataTable dt = dbo.ExecuteTable(string.Format("select {0} from {1} where {2}", ef.FieldName, ef.TableName, ef.Where));
 
+                        if (dt.Rows.Count == 0)
+                        {
+                            throw new Exception("没有找到保存附件的记录");
+                        }
 
                         if (dt.Columns[0].DataType == typeof(string))
                         {

@@ -49,7 +49,7 @@ namespace altaTec.Web.HtmlControls.Handler
 
                         DataTable dt = new DataTable();
                         object obj=dbo.ExecuteScalar(string.Format("select {0} from {1} where {2}", ef.FieldName, ef.TableName, ef.Where));
-                        if (Convert.IsDBNull(obj))
+                        if (obj == null || Convert.IsDBNull(obj))
                         {
                             break;
                         }
@@ -60,7 +60,7 @@ namespace altaTec.Web.HtmlControls.Handler
                             settings.XmlResolver = null;
                             dt.ReadXml(XmlReader.Create(new StringReader(Convert.ToString(obj)), settings));
                             sb = new StringBuilder();
-                            sb.Append(dt.Rows[0]["name"]);
+                            sb.Append(HttpUtility.HtmlEncode(dt.Rows[0]["name"]));
                         }
                         else
                         {
