@@ -215,6 +215,7 @@ namespace altaTec.Web.HtmlControls
         {
             eGridViewFileUpload2Field field = new eGridViewFileUpload2Field(headerText, dataField);
             field.UploadPath = uploadPath;
+            field.Width = (int)width;
             _columns.Add(field);
             return field;
         }

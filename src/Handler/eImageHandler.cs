@@ -23,11 +23,12 @@ namespace altaTec.Web.HtmlControls.Handler
             {
                 if (!string.IsNullOrEmpty(resName))
                 {
-                    context.Response.ContentType = "image/jpg";
+                    context.Response.ContentType = "image/png";
                     System.IO.MemoryStream mem = new System.IO.MemoryStream();
                     Image imageResource = (Image)Properties.Resources.ResourceManager.GetObject(resName);
                     imageResource.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
                     context.Response.BinaryWrite(mem.ToArray());
+                    imageResource.Dispose();
                     mem.Close();
                 }
             }
