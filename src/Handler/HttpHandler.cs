@@ -26,7 +26,7 @@ namespace altaTec.Web.HtmlControls.Handler
         {
             try
             {
-                String tokenData = context.Request["_schema001"];
+                String tokenData = context.Request[eFormStorer.c_schema_name];
                 eDESCryptography crypto = new eDESCryptography();
                 string result = crypto.Decrypt(tokenData);
                 eFormStorer formReceiver = (eFormStorer)Serialization.Deserialize(result, typeof(eFormStorer));
@@ -43,76 +43,73 @@ namespace altaTec.Web.HtmlControls.Handler
                 eDbOperator dbOperator = dbManager.CreateDbOperator();
                 DataTable table = formReceiver.Table.Clone();
                 DataRow dr = table.NewRow();
-                foreach (DataColumn cloum in table.Columns)
+                foreach (DataColumn column in table.Columns)
                 {
-                    if (cloum.ExtendedProperties["_ctrlName"] == null)
+                    if (column.ExtendedProperties[eFormStorer.c_control_name] == null)
                     {
-                        throw new Exception(string.Format("列[{0}]对应控件名称未取得", cloum.ColumnName));
+                        throw new Exception(string.Format("列[{0}]对应控件名称未取得", column.ColumnName));
                     }
-                    result = context.Request[cloum.ExtendedProperties["_ctrlName"].ToString()];
-                    if (!string.IsNullOrEmpty(result))
-                    { result = result.Trim(); }
+                    string value = context.Request[column.ExtendedProperties[eFormStorer.c_control_name].ToString()];
+                    if (!string.IsNullOrEmpty(value))
+                    { value = value.Trim(); }
 
                     #region 校验
-                    if (string.IsNullOrEmpty(result))
+                    if (string.IsNullOrEmpty(value))
                     {
                         //主键处理，自增列
-                        if (cloum.ColumnName.Equals(formReceiver.PrimaryKeyName, StringComparison.CurrentCultureIgnoreCase))
+                        if (column.ColumnName.Equals(formReceiver.PrimaryKeyName, StringComparison.CurrentCultureIgnoreCase))
                         {
 
-                            if (cloum.DataType == typeof(System.Int32))
+                            if (column.DataType == typeof(System.Int32))
                             {
-                                result = Convert.ToString(dbOperator.GetMaxID(formReceiver.TableName, formReceiver.PrimaryKeyName));
+                                value = Convert.ToString(dbOperator.GetMaxID(formReceiver.TableName, formReceiver.PrimaryKeyName));
                             }
-                            else if (cloum.DataType == typeof(System.String))
+                            else if (column.DataType == typeof(System.String))
                             {
-                                result = Guid.NewGuid().ToString("N");
+                                value = Guid.NewGuid().ToString("N");
                             }
                         }
-                        if ((string.IsNullOrEmpty(result)) && cloum.AllowDBNull == false)
+                        if ((string.IsNullOrEmpty(value)) && column.AllowDBNull == false)
                         {
-                            throw new Exception("不允许为空：未填写完整，请检查：" + cloum.Caption);
+                            throw new Exception("不允许为空：未填写完整，请检查：" + column.Caption);
                         }
                     }
                     else
                     {
-                        if (cloum.DataType == typeof(System.Int32) ||
-                            cloum.DataType == typeof(System.Decimal) ||
-                            cloum.DataType == typeof(System.Double))
+                        if (column.DataType == typeof(System.Int32) ||
+                            column.DataType == typeof(System.Decimal) ||
+                            column.DataType == typeof(System.Double))
                         {
-                            Regex regex = new Regex(cloum.DataType == typeof(System.Int32) ? @"^[-]?\d+$" : @"^[-]?\d+[.]?\d*$");
-                            if (regex.IsMatch(result))
+                            Regex regex = new Regex(column.DataType == typeof(System.Int32) ? @"^[-]?\d+$" : @"^[-]?\d+[.]?\d*$");
+                            if (!regex.IsMatch(value))
                             {
-                            }
-                            else
-                            {
-                                throw new Exception(cloum.Caption + " 数值类型错误！");
+                                throw new Exception(column.Caption + " 数值类型错误！");
                             }
                         }
-                        else if (cloum.DataType == typeof(DateTime))
+                        else if (column.DataType == typeof(DateTime))
                         {
-                            DateTime dt = DateTime.Now;
-                            if (!DateTime.TryParse(result, out dt))
+                            DateTime dt;
+                            if (!DateTime.TryParse(value, out dt))
                             {
-                                throw new Exception("时间格式错误！" + cloum.Caption);
+                                throw new Exception("时间格式错误！" + column.Caption);
                             }
                         }
                     }
                     #endregion
 
                     //自增列，无需赋值
-                    if (cloum.AutoIncrement)
+                    if (column.AutoIncrement)
                     {
                         continue;
                     }
 
-                    if (string.IsNullOrEmpty(result))
+                    if (string.IsNullOrEmpty(value))
                     {
-                        dr[cloum.ColumnName] = DBNull.Value;
+                        dr[column.ColumnName] = DBNull.Value;
                     }
                     else
                     {
-                        dr[cloum.ColumnName] = result;
+                        dr[column.ColumnName] = value;
                     }
                 }
                 table.Rows.Add(dr);
@@ -154,7 +151,6 @@ namespace altaTec.Web.HtmlControls.Handler
 
         public void ProcessRequest(HttpContext context)
         {
-            string cId = context.Request["cId"];
             string nodeKey = context.Request["nodeKey"];
             string dbIndex = context.Request["db"];
 
@@ -235,7 +231,7 @@ namespace altaTec.Web.HtmlControls.Handler
                     }
                     if (treeView.DataSource.DefinedIsLeaf && !Convert.IsDBNull(row[treeView.DataSource.IsLeafField]))
                     {
-                        treeNode.IsLeaf = Convert.ToInt16(row[treeView.DataSource.IsLeafField]) == 0 ? false : true;
+                        treeNode.IsLeaf = Convert.ToInt16(row[treeView.DataSource.IsLeafField]) != 0;
                     }
                     if (!string.IsNullOrEmpty(treeView.DataSource.TagField))
                     {
@@ -271,8 +267,8 @@ namespace altaTec.Web.HtmlControls.Handler
                 context.Response.ContentType = "text/plain";
                 context.Response.Write(e.Message);
             }
-        #endregion
         }
+        #endregion
     }
 
     class eGridViewDeleteHandler : IHttpHandler
