@@ -46,7 +46,7 @@ namespace altaTec.Web.HtmlControls.Handler
                     sort = string.Empty;
                 }
 
-                DataTable dt = new DataTable();
+                DataTable dt;
                 if (string.IsNullOrEmpty(gridView.DataSourceId))
                 {
                     if (string.IsNullOrEmpty(gridView.DbConfigString))
@@ -59,11 +59,10 @@ namespace altaTec.Web.HtmlControls.Handler
                     eDataAdapter adapter = manager.CreateDataAdapter();
                     DataTable returnTable = new DataTable();
 
-                    string sql = gridView.SelectCommandText;
                     //过滤、排序不拼入sql：取出数据后按DataTable表达式进行，同session数据源
                     bool filterInMemory = !(filter.Length <= 0 && sort.Length <= 0);
 
-                    adapter.SelectCommandText = sql;
+                    adapter.SelectCommandText = gridView.SelectCommandText;
 
                     if (gridView.AllowPaging && !filterInMemory)
                     {
@@ -97,21 +96,20 @@ namespace altaTec.Web.HtmlControls.Handler
 
                     if (gridView.AllowPaging)
                     {
-                        DataTable tab1 = (DataTable)context.Session[gridView.DataSourceId];
-                        tab1 = Select(tab1, filter, sort);
-                        dt = new DataTable();
-                        dt = tab1.Clone();
+                        DataTable sessionTable = (DataTable)context.Session[gridView.DataSourceId];
+                        sessionTable = Select(sessionTable, filter, sort);
+                        dt = sessionTable.Clone();
                         int i = 0;
-                        for (int j = gridView.StartIndex; j < tab1.Rows.Count; j++)
+                        for (int j = gridView.StartIndex; j < sessionTable.Rows.Count; j++)
                         {
                             if (i >= gridView.PageSize)
                             {
                                 break;
                             }
-                            dt.ImportRow(tab1.Rows[j]);
+                            dt.ImportRow(sessionTable.Rows[j]);
                             i++;
                         }
-                        gridView.RecordCount = tab1.Rows.Count;
+                        gridView.RecordCount = sessionTable.Rows.Count;
                     }
                     else
                     {
@@ -131,13 +129,13 @@ namespace altaTec.Web.HtmlControls.Handler
         }
         #endregion
         #region 私有方法
-        private DataTable Select(DataTable tab1, string filter, string sort)
+        private DataTable Select(DataTable table, string filter, string sort)
         {
             if (!(filter.Length <= 0 && sort.Length <= 0))
             {
-                DataTable result = tab1.Clone();
-                DataRow[] rows1 = tab1.Select(filter, sort);
-                foreach (DataRow row in rows1)
+                DataTable result = table.Clone();
+                DataRow[] rows = table.Select(filter, sort);
+                foreach (DataRow row in rows)
                 {
                     result.ImportRow(row);
                 }
@@ -146,7 +144,7 @@ namespace altaTec.Web.HtmlControls.Handler
             }
             else
             {
-                return tab1;
+                return table;
             }
         }
         #endregion
