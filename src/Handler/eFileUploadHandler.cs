@@ -21,7 +21,6 @@ namespace altaTec.Web.HtmlControls.Handler
         }
         public void ProcessRequest(System.Web.HttpContext context)
         {
-            StringBuilder sb = new StringBuilder();
             try
             {
                 string _object=context.Request["_object"];

@@ -59,7 +59,6 @@ namespace altaTec.Web.HtmlControls.Handler
                             settings.DtdProcessing = DtdProcessing.Prohibit;
                             settings.XmlResolver = null;
                             dt.ReadXml(XmlReader.Create(new StringReader(Convert.ToString(obj)), settings));
-                            sb = new StringBuilder();
                             sb.Append(HttpUtility.HtmlEncode(dt.Rows[0]["name"]));
                         }
                         else
