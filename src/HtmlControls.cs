@@ -69,7 +69,7 @@ namespace altaTec.Web.HtmlControls
 		}
 		
         public eTreeNode(string text)
-            : this("root", text, text)
+            : this(eTreeView.c_defaultRootNodeKey, text, text)
         {
         }
         private string _parentDbIndex;
@@ -79,7 +79,7 @@ namespace altaTec.Web.HtmlControls
 		    get{ return string.IsNullOrEmpty(DbIndex)?ParentDbIndex:DbIndex; }
 		}
         public eTreeNode(string id, string text)
-            : this("root", id, text)
+            : this(eTreeView.c_defaultRootNodeKey, id, text)
         {
         }
 

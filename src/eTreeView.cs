@@ -354,13 +354,10 @@ namespace altaTec.Web.HtmlControls
         {
             get
             {
-                StringBuilder sb = new StringBuilder();
-
-                sb.AppendFormat("select * from ({0}) t where {1}='{{0}}' order by {2}"
+                return string.Format("select * from ({0}) t where {1}='{{0}}' order by {2}"
                     , DataSource.SelectCommandText
                     ,DataSource.ParentIdField
                     ,DataSource.SortField );
-                return sb.ToString();
             }
         }
 
