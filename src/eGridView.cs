@@ -381,10 +381,10 @@ namespace altaTec.Web.HtmlControls
                     }
                     else if (field is eGridViewFileUpload2Field)
                     {
-                        string[] fileArry= cellText.Split('|');//多附件分隔
+                        string[] fileArray= cellText.Split('|');//多附件分隔
                         StringBuilder fileLink=new StringBuilder();
                         int fileCnt=0;
-                        foreach(string file in fileArry)
+                        foreach(string file in fileArray)
                         {
                             if(file.Length>0)
                             {

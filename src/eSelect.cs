@@ -38,12 +38,12 @@ namespace altaTec.Web.HtmlControls
         {
             get
             {
-                StringBuilder o = new StringBuilder();
-                foreach (ListItem l in _items)
+                StringBuilder options = new StringBuilder();
+                foreach (ListItem item in _items)
                 {
-                    o.AppendFormat("{{'text':'{0}','value':'{1}'}},",HttpUtility.JavaScriptStringEncode(l.Text),HttpUtility.JavaScriptStringEncode(l.Value));
+                    options.AppendFormat("{{'text':'{0}','value':'{1}'}},",HttpUtility.JavaScriptStringEncode(item.Text),HttpUtility.JavaScriptStringEncode(item.Value));
                 }
-                return o.ToString().TrimEnd(',');
+                return options.ToString().TrimEnd(',');
             }
         }
 
